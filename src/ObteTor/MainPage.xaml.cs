@@ -1,0 +1,308 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Navigation;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+using System.Net.NetworkInformation;
+using Microsoft.Phone.Tasks;
+
+namespace ObteTor
+{
+    public partial class MainPage : PhoneApplicationPage
+    {
+        // 构造函数
+        public MainPage()
+        {
+            InitializeComponent();
+
+            if (judgeNetOrNo())
+            {
+                ProBarVisible.Visibility = Visibility.Collapsed;
+                ProBarVisible1.Visibility = Visibility.Collapsed;
+                this.DataContext = App.ViewModel ;
+                this.Loaded += new RoutedEventHandler(MainPage_Loaded);
+
+                TrainCanvas.Visibility = Visibility.Collapsed;
+                iniAppBar();
+            }
+            else
+            {
+                MessageBox.Show("无可用网络，请先打开网络");
+                // This runs inside the constructor, before the page has been navigated to.
+                this.NavigationService.GoBack();
+            }
+        }
+
+        /// <summary>
+        /// 判断设备是否联网
+        /// </summary>
+        /// <returns></returns>
+        public Boolean judgeNetOrNo()
+        {
+            Boolean flag = NetworkInterface.GetIsNetworkAvailable();
+            return flag;
+        }
+
+        private void MainPage_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            MessageBoxResult result = MessageBox.Show("确定要退出吗", "提示", MessageBoxButton.OKCancel);
+            // Only OK lets the back navigation go ahead. Cancel, or closing the dialog, keeps the
+            // app open.
+            if (result.Equals(MessageBoxResult.OK))//为确定
+            {
+                e.Cancel = false;
+            }
+            else            //则为取消的
+            {
+                e.Cancel = true;
+            } 
+
+        }
+
+
+        #region 图标、菜单选项
+
+        //初始化导航菜单栏
+        private void iniAppBar()
+        {
+            this.ApplicationBar = new Microsoft.Phone.Shell.ApplicationBar();
+            this.ApplicationBar.Mode = Microsoft.Phone.Shell.ApplicationBarMode.Minimized;
+            this.ApplicationBar.BackgroundColor = Color.FromArgb(255, 66, 93, 156);
+
+            // This theme resource is Collapsed under the dark theme. The plain icons are used
+            // there and the ".rest" variants under the light theme.
+            Visibility visibility = (Visibility)this.Resources["PhoneLightThemeVisibility"];
+            ApplicationBarIconButton appbarbtn_fav = new ApplicationBarIconButton();
+            if (visibility == Visibility.Collapsed)
+            {
+                appbarbtn_fav.IconUri = new Uri("Images/appbar.favs.png", UriKind.Relative);
+            }
+            else
+            {
+                appbarbtn_fav.IconUri = new Uri("Images/appbar.favs.rest.png", UriKind.Relative);
+            }
+            appbarbtn_fav.Text = "好评";
+            appbarbtn_fav.Click += (sender, e) =>
+            {
+                MarketplaceDetailTask market = new MarketplaceDetailTask();
+                market.ContentType = MarketplaceContentType.Applications;
+                market.Show();
+            };
+
+            ApplicationBarIconButton appbarbtn_help = new ApplicationBarIconButton();
+            if (visibility == Visibility.Collapsed)
+            {
+                appbarbtn_help.IconUri = new Uri("Images/appbar.questionmark.png", UriKind.Relative);
+            }
+            else
+            {
+                appbarbtn_help.IconUri = new Uri("Images/appbar.questionmark.rest.png", UriKind.Relative);
+            }
+            appbarbtn_help.Text = "关于";
+            appbarbtn_help.Click += (sender, e) => { this.NavigationService.Navigate(new Uri("/About.xaml", UriKind.Relative)); };
+            this.ApplicationBar.Buttons.Add(appbarbtn_fav);
+            this.ApplicationBar.Buttons.Add(appbarbtn_help);
+
+        }
+        #endregion
+
+        //加载后数据处理方法
+        private void MainPage_Loaded(object sender, RoutedEventArgs e)
+        {
+            StartStation.Text = "上海";
+            ArriveStation.Text = "北京";
+
+            // The startup queries run only once per view model. Coming back to the page resets the
+            // two station boxes but does not reload the data.
+            if (!App.ViewModel.IsDataLoaded)
+            {
+                App.ViewModel.LoadData(null);
+                App.ViewModel.LoadDataDetail(null);
+            }
+
+        }
+
+        private void button2_Click(object sender, RoutedEventArgs e)
+        {
+            
+            ProBarVisible.Visibility = Visibility.Visible;//位置1查询进度条
+            // The progress bar is shown before validation, and it stays visible when a station is
+            // empty because no query runs to raise OnLoadComplated.
+            if (StartStation.Text != null && StartStation.Text != "")
+            {
+                if (ArriveStation.Text != null && ArriveStation.Text != "")
+                {
+                    App.ViewModel.ReadXmlDate(StartStation.Text, ArriveStation.Text);
+                    w.SelectedItem = c;
+                }
+                else
+                {
+                    MessageBox.Show("到达站点不能为空");
+                }
+            }
+            else
+            {
+                MessageBox.Show("起始站点不能为空");
+            }
+
+            // A new anonymous handler is added on every click and is never removed, so each search
+            // adds one more listener. Each of them only hides the progress bar.
+            App.ViewModel.OnLoadComplated += delegate(object s, RoutedEventArgs e1)
+            {
+                ProBarVisible.Visibility = Visibility.Collapsed;//位置2查询进度条
+            };
+            // Removing before adding keeps exactly one subscription to this named handler, however
+            // many times the button is pressed.
+            App.ViewModel.NetWorry -= ViewModel_NetWorry;
+            App.ViewModel.NetWorry += ViewModel_NetWorry;
+            App.ViewModel.OnLoadComplated2 -= ViewModel_OnLoadComplated2;
+            App.ViewModel.OnLoadComplated2 += ViewModel_OnLoadComplated2;
+            App.ViewModel.OnLoadComplated4 -= ViewModel_OnLoadComplated4;
+            App.ViewModel.OnLoadComplated4 += ViewModel_OnLoadComplated4;
+        }
+
+        private void ViewModel_NetWorry(object sender, RoutedEventArgs e)
+        {
+            // Every failure handler switches to the first tab, so the query inputs are visible
+            // again under the message.
+            w.SelectedItem = a;
+            MessageBox.Show("无网络或网络出错！");
+        }
+
+        private void ViewModel_OnLoadComplated2(object sender, RoutedEventArgs e)
+        {
+            w.SelectedItem = a;
+            MessageBox.Show("免费用户24小时内访问超过规定数量!");
+        }
+
+        private void ViewModel_OnLoadComplated4(object sender, RoutedEventArgs e)
+        { 
+            w.SelectedItem = a;
+            MessageBox.Show("查询的数据不存在!");
+        }
+
+        public void CloseProBar()
+        {
+            // This checks a fresh MainViewModel instance rather than App.ViewModel, so it tells
+            // nothing about the query that is running.
+            MainViewModel mvm = new MainViewModel();
+            if (mvm.IsDataLoaded)
+            {
+                ProBarVisible.Visibility = Visibility.Collapsed;
+            }
+        }
+
+        private void button1_Click(object sender, RoutedEventArgs e)
+        {
+            if (StartStation.Text != null && StartStation.Text != "")
+            {
+                if (ArriveStation.Text != null && ArriveStation.Text != "")
+                {
+                    // The two names are swapped only when both are filled in, so one empty field
+                    // is never moved into the other box.
+                    string textTemp = StartStation.Text;
+                    string textTemp2 = ArriveStation.Text;
+                    StartStation.Text = textTemp2;
+                    ArriveStation.Text = textTemp;
+                }
+                else
+                {
+                    MessageBox.Show("到达站点不能为空");
+                }
+            }
+            else
+            {
+                MessageBox.Show("出发站点不能为空");
+            }
+        }
+
+
+        private void checkButton_Click(object sender, RoutedEventArgs e)
+        {
+            ProBarVisible1.Visibility = Visibility.Visible;//位置3查询进度条
+            try
+            {
+                if (txtTrainNo.Text != null && txtTrainNo.Text != "")
+                {
+                    // The train number is upper-cased both for the query and for the title, so a
+                    // lowercase entry like "g1" is handled as "G1".
+                    App.ViewModel.ReadXmlDetailDate(txtTrainNo.Text.ToUpper());
+                    // This handler is added once per successful query and never removed, so
+                    // handlers pile up the same way as in button2_Click.
+                    App.ViewModel.OnLoadComplated1 += delegate(object s, RoutedEventArgs e1)
+                    {
+                        ProBarVisible1.Visibility = Visibility.Collapsed;//位置4查询进度条
+                    };
+
+                    TrainCanvas.Visibility = Visibility.Visible;
+                    w.SelectedItem = d;
+                    tbTrainNo.Text = txtTrainNo.Text.ToUpper();
+                }
+                else
+                {
+                    MessageBox.Show("车次号不能为空！");
+                }
+
+                // This subscription runs even when the train number is empty, and the
+                // remove-then-add pair keeps it single.
+                App.ViewModel.OnLoadComplated3 -= ViewModel_OnLoadComplated3;
+                App.ViewModel.OnLoadComplated3 += ViewModel_OnLoadComplated3;
+            }
+            catch
+            {
+            }
+        }
+
+        void ViewModel_OnLoadComplated3(object sender, RoutedEventArgs e)
+        {
+            // The detail canvas is hidden because it was made visible before the result arrived.
+            TrainCanvas.Visibility = Visibility.Collapsed;
+            w.SelectedItem = b;
+            MessageBox.Show("查询数据不存在！");
+        }
+
+        private void ThreeListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var item = ThreeListBox.SelectedItem as ItemViewModel;
+
+            if (item != null)
+            {
+                try
+                {
+                    // The unmodified code is kept here because TrainCode may be cut below, and the
+                    // tile shows this full value.
+                    String trainCodeTemp = item.TrainCode;
+
+                    if (item.TrainCode != null && item.TrainCode != "")
+                    {
+                        TrainCanvas.Visibility = Visibility.Visible;
+
+                        // Only the part before the first backslash is sent as the train number.
+                        // For example, "K1\K4" is queried as "K1" but shown as "K1\K4".
+                        if (item.TrainCode.Contains("\\"))
+                        {
+                            // This writes back into the list item, so selecting the same item
+                            // again finds no backslash and leaves the value as it is.
+                            item.TrainCode = item.TrainCode.Substring(0, item.TrainCode.IndexOf("\\"));
+                        }
+
+                        App.ViewModel.ReadXmlDetailDate(item.TrainCode);
+                        progressBar1.Visibility = Visibility.Collapsed;
+                       
+                        tbTrainNo.Text = trainCodeTemp;
+                        w.SelectedItem = d;
+                        
+                    }
+                }
+                catch
+                {
+                }
+
+            }
+        }
+
+
+    }
+}
