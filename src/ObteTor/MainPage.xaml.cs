@@ -185,10 +185,7 @@ namespace ObteTor
 
         public void CloseProBar()
         {
-            // This checks a fresh MainViewModel instance rather than App.ViewModel, so it tells
-            // nothing about the query that is running.
-            MainViewModel mvm = new MainViewModel();
-            if (mvm.IsDataLoaded)
+            if (App.ViewModel.IsDataLoaded)
             {
                 ProBarVisible.Visibility = Visibility.Collapsed;
             }

@@ -279,10 +279,6 @@ namespace ObteTor
                                 trainStation = Station.Substring(startD, endD - startD);
                                 Station = Station.Substring(0, startI);
                             }
-                            if (startD != 0)
-                            {
-                                trainStation = key.Element("TrainStation").Value;
-                            }
                    
                             var startTime = key.Element("StartTime").Value;
                             var arriveTime = key.Element("ArriveTime").Value;
