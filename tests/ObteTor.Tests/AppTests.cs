@@ -113,9 +113,10 @@ namespace ObteTor.Tests
         [Fact]
         public void StartKeyAndMarketplaceDeactivateAndBackActivates()
         {
-            string screen = Emulate("start\nback\ntap 好评\ntap button1\nback\n");
-            Assert.Contains("App: Deactivated\n(the app is in the background)\nApp: Activated\n== MainPage ==", screen);
-            Assert.Contains("MarketplaceDetailTask: Applications\nApp: Deactivated\n(the app is in the background)\nThe app is in the background", screen);
+            string screen = Emulate("start\nback\ntap 好评\nback\n");
+            string returned = "App: Deactivated\n(the app is in the background)\nApp: Activated\n== MainPage ==";
+            Assert.Contains("AppBar: [好评] [关于]\n" + returned, screen);
+            Assert.Contains("MarketplaceDetailTask: Applications\n" + returned, screen);
         }
 
         [Fact]
