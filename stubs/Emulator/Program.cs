@@ -1,6 +1,7 @@
 // Stand-in for the Windows Phone emulator: hosts the app on the phone stand-in, takes one command a
 // line from standard input (type, tap, pick, back, start) and prints the screen as text after each.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -130,10 +131,11 @@ namespace Emulator
                     screen.AppendLine("(loading)");
                     break;
                 case ItemsControl list:
-                    for (int i = 0; i < list.Rows.Count; i++)
+                    List<object> rows = list.Rows;
+                    for (int i = 0; i < rows.Count; i++)
                     {
                         FrameworkElement row = list.ItemTemplate.LoadContent();
-                        row.DataContext = list.Rows[i];
+                        row.DataContext = rows[i];
                         var texts = new StringBuilder();
                         Draw(row, texts);
                         screen.AppendLine(i + ": " + texts.ToString().Trim().Replace("\n", " "));
