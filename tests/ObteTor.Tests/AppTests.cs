@@ -14,19 +14,32 @@ namespace ObteTor.Tests
     /// The jobs, run through the emulator as the README's start command runs it, with the service
     /// stand-in on a loopback port. One class: the tests run one at a time.
     /// </summary>
-    public class AppTests : IDisposable
+    public class AppTests : IClassFixture<AppTests.Service>
     {
-        private readonly string service = FreeUrl();
-        private readonly Process serviceProcess;
+        private readonly string service;
 
-        public AppTests()
+        public AppTests(Service fixture)
         {
-            serviceProcess = StartService(service, "");
+            service = fixture.Url;
         }
 
-        public void Dispose()
+        /// <summary>
+        /// The service stand-in, started once for all the tests.
+        /// </summary>
+        public class Service : IDisposable
         {
-            serviceProcess.Kill();
+            public readonly string Url = FreeUrl();
+            private readonly Process process;
+
+            public Service()
+            {
+                process = StartService(Url, "");
+            }
+
+            public void Dispose()
+            {
+                process.Kill();
+            }
         }
 
         private static string FreeUrl()
