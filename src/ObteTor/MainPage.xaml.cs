@@ -111,11 +111,13 @@ namespace ObteTor
         //加载后数据处理方法
         private void MainPage_Loaded(object sender, RoutedEventArgs e)
         {
+            // Loaded is raised again each time the page comes back; the defaults are set only the
+            // first time, so the stations that the user entered stay.
+            this.Loaded -= MainPage_Loaded;
             StartStation.Text = "上海";
             ArriveStation.Text = "北京";
 
-            // The startup queries run only once per view model. Coming back to the page resets the
-            // two station boxes but does not reload the data.
+            // The startup queries run only once per view model.
             if (!App.ViewModel.IsDataLoaded)
             {
                 App.ViewModel.LoadData(null);
@@ -126,14 +128,13 @@ namespace ObteTor
 
         private void button2_Click(object sender, RoutedEventArgs e)
         {
-            
-            ProBarVisible.Visibility = Visibility.Visible;//位置1查询进度条
-            // The progress bar is shown before validation, and it stays visible when a station is
-            // empty because no query runs to raise OnLoadComplated.
+            // The progress bar is shown only when a query runs, as only a query raises
+            // OnLoadComplated to hide it again.
             if (StartStation.Text != null && StartStation.Text != "")
             {
                 if (ArriveStation.Text != null && ArriveStation.Text != "")
                 {
+                    ProBarVisible.Visibility = Visibility.Visible;//位置1查询进度条
                     App.ViewModel.ReadXmlDate(StartStation.Text, ArriveStation.Text);
                     w.SelectedItem = c;
                 }
@@ -147,20 +148,21 @@ namespace ObteTor
                 MessageBox.Show("起始站点不能为空");
             }
 
-            // A new anonymous handler is added on every click and is never removed, so each search
-            // adds one more listener. Each of them only hides the progress bar.
-            App.ViewModel.OnLoadComplated += delegate(object s, RoutedEventArgs e1)
-            {
-                ProBarVisible.Visibility = Visibility.Collapsed;//位置2查询进度条
-            };
-            // Removing before adding keeps exactly one subscription to this named handler, however
+            // Removing before adding keeps exactly one subscription to each named handler, however
             // many times the button is pressed.
+            App.ViewModel.OnLoadComplated -= ViewModel_OnLoadComplated;
+            App.ViewModel.OnLoadComplated += ViewModel_OnLoadComplated;
             App.ViewModel.NetWorry -= ViewModel_NetWorry;
             App.ViewModel.NetWorry += ViewModel_NetWorry;
             App.ViewModel.OnLoadComplated2 -= ViewModel_OnLoadComplated2;
             App.ViewModel.OnLoadComplated2 += ViewModel_OnLoadComplated2;
             App.ViewModel.OnLoadComplated4 -= ViewModel_OnLoadComplated4;
             App.ViewModel.OnLoadComplated4 += ViewModel_OnLoadComplated4;
+        }
+
+        private void ViewModel_OnLoadComplated(object sender, RoutedEventArgs e)
+        {
+            ProBarVisible.Visibility = Visibility.Collapsed;//位置2查询进度条
         }
 
         private void ViewModel_NetWorry(object sender, RoutedEventArgs e)
@@ -218,20 +220,16 @@ namespace ObteTor
 
         private void checkButton_Click(object sender, RoutedEventArgs e)
         {
-            ProBarVisible1.Visibility = Visibility.Visible;//位置3查询进度条
             try
             {
                 if (txtTrainNo.Text != null && txtTrainNo.Text != "")
                 {
+                    ProBarVisible1.Visibility = Visibility.Visible;//位置3查询进度条
                     // The train number is upper-cased both for the query and for the title, so a
                     // lowercase entry like "g1" is handled as "G1".
                     App.ViewModel.ReadXmlDetailDate(txtTrainNo.Text.ToUpper());
-                    // This handler is added once per successful query and never removed, so
-                    // handlers pile up the same way as in button2_Click.
-                    App.ViewModel.OnLoadComplated1 += delegate(object s, RoutedEventArgs e1)
-                    {
-                        ProBarVisible1.Visibility = Visibility.Collapsed;//位置4查询进度条
-                    };
+                    App.ViewModel.OnLoadComplated1 -= ViewModel_OnLoadComplated1;
+                    App.ViewModel.OnLoadComplated1 += ViewModel_OnLoadComplated1;
 
                     TrainCanvas.Visibility = Visibility.Visible;
                     w.SelectedItem = d;
@@ -252,6 +250,11 @@ namespace ObteTor
             }
         }
 
+        void ViewModel_OnLoadComplated1(object sender, RoutedEventArgs e)
+        {
+            ProBarVisible1.Visibility = Visibility.Collapsed;//位置4查询进度条
+        }
+
         void ViewModel_OnLoadComplated3(object sender, RoutedEventArgs e)
         {
             // The detail canvas is hidden because it was made visible before the result arrived.
@@ -268,8 +271,7 @@ namespace ObteTor
             {
                 try
                 {
-                    // The unmodified code is kept here because TrainCode may be cut below, and the
-                    // tile shows this full value.
+                    // A copy of the code is cut below, so the list item keeps its full value.
                     String trainCodeTemp = item.TrainCode;
 
                     if (item.TrainCode != null && item.TrainCode != "")
@@ -278,17 +280,15 @@ namespace ObteTor
 
                         // Only the part before the first backslash is sent as the train number.
                         // For example, "K1\K4" is queried as "K1" but shown as "K1\K4".
-                        if (item.TrainCode.Contains("\\"))
+                        if (trainCodeTemp.Contains("\\"))
                         {
-                            // This writes back into the list item, so selecting the same item
-                            // again finds no backslash and leaves the value as it is.
-                            item.TrainCode = item.TrainCode.Substring(0, item.TrainCode.IndexOf("\\"));
+                            trainCodeTemp = trainCodeTemp.Substring(0, trainCodeTemp.IndexOf("\\"));
                         }
 
-                        App.ViewModel.ReadXmlDetailDate(item.TrainCode);
+                        App.ViewModel.ReadXmlDetailDate(trainCodeTemp);
                         progressBar1.Visibility = Visibility.Collapsed;
                        
-                        tbTrainNo.Text = trainCodeTemp;
+                        tbTrainNo.Text = item.TrainCode;
                         w.SelectedItem = d;
                         
                     }

@@ -59,10 +59,11 @@ namespace ObteTor
         public ObservableCollection<ItemDetailModel> ItemsDetail { get; private set; }
         private string _sampleProperty = "示例运行时属性值";
         /// <summary>
-        /// Chooses which parser the completion handler uses: true after a station-pair search,
-        /// false after a train-code lookup. Whichever query started last sets it.
+        /// The clients of the latest station-pair search and of the latest train-code lookup. The
+        /// completion handler parses a reply by the client that it came from, and drops the reply
+        /// of an older query, so overlapping queries neither swap parsers nor mix their rows.
         /// </summary>
-        private bool choic = true;
+        private WebClient itemsClient, detailClient;
         /// <summary>
         /// 示例 ViewModel 属性；该属性用于在 Debug 模式下在页内显示模型绑定。
         /// </summary>
@@ -98,8 +99,8 @@ namespace ObteTor
         /// </summary>
         public void ReadXmlDate(string start,string arrive)
         {
-            // The list is cleared before the request, so it only ever holds rows from the current
-            // station pair.
+            // The list is cleared before the request, and the reply of an older search is dropped,
+            // so it only ever holds rows from the current station pair.
             this.Items.Clear();
             startStation = start;
             arriveStation = arrive;
@@ -110,7 +111,7 @@ namespace ObteTor
             string url = "http://www.webxml.com.cn/WebServices/TrainTimeWebService.asmx/getStationAndTimeByStationName?StartStation="+start+"&ArriveStation="+arrive+"&UserID=";
             client.DownloadStringCompleted += new DownloadStringCompletedEventHandler(Client_DownloadStringCompleted);
             client.DownloadStringAsync(new Uri(url));
-            choic = true;
+            itemsClient = client;
         }
         /// <summary>
         /// 按车次查询详情
@@ -126,7 +127,7 @@ namespace ObteTor
                 string url = "http://www.webxml.com.cn/WebServices/TrainTimeWebService.asmx/getDetailInfoByTrainCode?TrainCode=" + TrainCode + "&UserID=";
                 client.DownloadStringAsync(new Uri(url));
                 client.DownloadStringCompleted += new DownloadStringCompletedEventHandler(Client_DownloadStringCompleted);
-                choic = false;
+                detailClient = client;
             }
             catch (Exception er)
             {
@@ -150,11 +151,11 @@ namespace ObteTor
                     // Text that is not well-formed XML throws here and is reported as NetWorry.
                     var loadedData = XDocument.Load(new System.IO.StringReader(e.Result));
 
-                    if(choic)
+                    if (sender == itemsClient)
                     {
                         LoadData(loadedData);
                     }
-                    else
+                    else if (sender == detailClient)
                     {
                         LoadDataDetail(loadedData);
                     }

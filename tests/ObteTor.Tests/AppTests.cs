@@ -140,7 +140,7 @@ namespace ObteTor.Tests
             Assert.Contains("WebBrowserTask: http://www.facebook.com/pages/RALTADOR/27647920465\nApp: Deactivated\n", screen);
             Assert.Contains("EmailComposeTask: To= Subject=推荐：指南针软件 Body=Hi!", screen);
             Assert.Contains("EmailComposeTask: To=cs@raltador.example Subject= Body=\n", screen);
-            Assert.EndsWith("[返回]\n== MainPage ==\n*车站查询* | 车次查询 | 查询结果 | 车次详情\nStartStation: 上海\nArriveStation: 北京\n[交换]\n[查询]\nAppBar: [好评] [关于]\nApp: Closing\n", screen);
+            Assert.EndsWith("[返回]\n== MainPage ==\n*车站查询* | 车次查询 | 查询结果 | 车次详情\nStartStation: 杭州\nArriveStation: 北京\n[交换]\n[查询]\nAppBar: [好评] [关于]\nApp: Closing\n", screen);
         }
 
         [Fact]
