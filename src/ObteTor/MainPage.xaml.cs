@@ -136,7 +136,7 @@ namespace ObteTor
                 {
                     ProBarVisible.Visibility = Visibility.Visible;//位置1查询进度条
                     App.ViewModel.ReadXmlDate(StartStation.Text, ArriveStation.Text);
-                    w.SelectedItem = c;
+                    MainPivot.SelectedItem = ResultPivotItem;
                 }
                 else
                 {
@@ -169,19 +169,19 @@ namespace ObteTor
         {
             // Every failure handler switches to the first tab, so the query inputs are visible
             // again under the message.
-            w.SelectedItem = a;
+            MainPivot.SelectedItem = StationPivotItem;
             MessageBox.Show("无网络或网络出错！");
         }
 
         private void ViewModel_OnLoadComplated2(object sender, RoutedEventArgs e)
         {
-            w.SelectedItem = a;
+            MainPivot.SelectedItem = StationPivotItem;
             MessageBox.Show("免费用户24小时内访问超过规定数量!");
         }
 
         private void ViewModel_OnLoadComplated4(object sender, RoutedEventArgs e)
         { 
-            w.SelectedItem = a;
+            MainPivot.SelectedItem = StationPivotItem;
             MessageBox.Show("查询的数据不存在!");
         }
 
@@ -232,7 +232,7 @@ namespace ObteTor
                     App.ViewModel.OnLoadComplated1 += ViewModel_OnLoadComplated1;
 
                     TrainCanvas.Visibility = Visibility.Visible;
-                    w.SelectedItem = d;
+                    MainPivot.SelectedItem = DetailPivotItem;
                     tbTrainNo.Text = txtTrainNo.Text.ToUpper();
                 }
                 else
@@ -259,7 +259,7 @@ namespace ObteTor
         {
             // The detail canvas is hidden because it was made visible before the result arrived.
             TrainCanvas.Visibility = Visibility.Collapsed;
-            w.SelectedItem = b;
+            MainPivot.SelectedItem = TrainCodePivotItem;
             MessageBox.Show("查询数据不存在！");
         }
 
@@ -289,7 +289,7 @@ namespace ObteTor
                         progressBar1.Visibility = Visibility.Collapsed;
                        
                         tbTrainNo.Text = item.TrainCode;
-                        w.SelectedItem = d;
+                        MainPivot.SelectedItem = DetailPivotItem;
                         
                     }
                 }

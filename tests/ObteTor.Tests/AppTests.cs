@@ -186,14 +186,14 @@ namespace ObteTor.Tests
         [Fact]
         public void TrainNumberLookupShowsItsStopsUpperCased()
         {
-            string screen = Emulate("pick w 1\ntype txtTrainNo t110\ntap checkButton\n");
+            string screen = Emulate("pick MainPivot 1\ntype txtTrainNo t110\ntap checkButton\n");
             Assert.Contains("*车次详情*\nT110\n0: 上海 T110 - 19:30 0\n1: 苏州  20:15 20:18 84\n", screen);
         }
 
         [Fact]
         public void TrainNumberLookupReportsUnknownAndEmptyNumbers()
         {
-            string screen = Emulate("pick w 1\ntype txtTrainNo Z9\ntap checkButton\ntype txtTrainNo\ntap checkButton\n");
+            string screen = Emulate("pick MainPivot 1\ntype txtTrainNo Z9\ntap checkButton\ntype txtTrainNo\ntap checkButton\n");
             Assert.Contains("MessageBox: 查询数据不存在！\n== MainPage ==\n车站查询 | *车次查询*", screen);
             Assert.Contains("MessageBox: 车次号不能为空！\n", screen);
         }
