@@ -69,7 +69,7 @@ namespace ObteTor
         private void Application_Activated(object sender, ActivatedEventArgs e)
         {
             // When data was never loaded, passing null makes both loaders skip parsing. They mark
-            // data as loaded and raise OnLoadComplated and OnLoadComplated1, so pages see empty
+            // data as loaded and raise OnLoadComplated and OnDetailLoadComplated, so pages see empty
             // lists and a finished state.
             if (!App.ViewModel.IsDataLoaded)
             {

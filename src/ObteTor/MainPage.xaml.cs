@@ -154,10 +154,10 @@ namespace ObteTor
             App.ViewModel.OnLoadComplated += ViewModel_OnLoadComplated;
             App.ViewModel.NetWorry -= ViewModel_NetWorry;
             App.ViewModel.NetWorry += ViewModel_NetWorry;
-            App.ViewModel.OnLoadComplated2 -= ViewModel_OnLoadComplated2;
-            App.ViewModel.OnLoadComplated2 += ViewModel_OnLoadComplated2;
-            App.ViewModel.OnLoadComplated4 -= ViewModel_OnLoadComplated4;
-            App.ViewModel.OnLoadComplated4 += ViewModel_OnLoadComplated4;
+            App.ViewModel.OnQuotaExceeded -= ViewModel_OnQuotaExceeded;
+            App.ViewModel.OnQuotaExceeded += ViewModel_OnQuotaExceeded;
+            App.ViewModel.OnNoTrain -= ViewModel_OnNoTrain;
+            App.ViewModel.OnNoTrain += ViewModel_OnNoTrain;
         }
 
         private void ViewModel_OnLoadComplated(object sender, RoutedEventArgs e)
@@ -173,13 +173,13 @@ namespace ObteTor
             MessageBox.Show("无网络或网络出错！");
         }
 
-        private void ViewModel_OnLoadComplated2(object sender, RoutedEventArgs e)
+        private void ViewModel_OnQuotaExceeded(object sender, RoutedEventArgs e)
         {
             MainPivot.SelectedItem = StationPivotItem;
             MessageBox.Show("免费用户24小时内访问超过规定数量!");
         }
 
-        private void ViewModel_OnLoadComplated4(object sender, RoutedEventArgs e)
+        private void ViewModel_OnNoTrain(object sender, RoutedEventArgs e)
         { 
             MainPivot.SelectedItem = StationPivotItem;
             MessageBox.Show("查询的数据不存在!");
@@ -228,8 +228,8 @@ namespace ObteTor
                     // The train number is upper-cased both for the query and for the title, so a
                     // lowercase entry like "g1" is handled as "G1".
                     App.ViewModel.ReadXmlDetailDate(txtTrainNo.Text.ToUpper());
-                    App.ViewModel.OnLoadComplated1 -= ViewModel_OnLoadComplated1;
-                    App.ViewModel.OnLoadComplated1 += ViewModel_OnLoadComplated1;
+                    App.ViewModel.OnDetailLoadComplated -= ViewModel_OnDetailLoadComplated;
+                    App.ViewModel.OnDetailLoadComplated += ViewModel_OnDetailLoadComplated;
 
                     TrainCanvas.Visibility = Visibility.Visible;
                     MainPivot.SelectedItem = DetailPivotItem;
@@ -242,20 +242,20 @@ namespace ObteTor
 
                 // This subscription runs even when the train number is empty, and the
                 // remove-then-add pair keeps it single.
-                App.ViewModel.OnLoadComplated3 -= ViewModel_OnLoadComplated3;
-                App.ViewModel.OnLoadComplated3 += ViewModel_OnLoadComplated3;
+                App.ViewModel.OnDetailNotFound -= ViewModel_OnDetailNotFound;
+                App.ViewModel.OnDetailNotFound += ViewModel_OnDetailNotFound;
             }
             catch
             {
             }
         }
 
-        void ViewModel_OnLoadComplated1(object sender, RoutedEventArgs e)
+        void ViewModel_OnDetailLoadComplated(object sender, RoutedEventArgs e)
         {
             ProBarVisible1.Visibility = Visibility.Collapsed;//位置4查询进度条
         }
 
-        void ViewModel_OnLoadComplated3(object sender, RoutedEventArgs e)
+        void ViewModel_OnDetailNotFound(object sender, RoutedEventArgs e)
         {
             // The detail canvas is hidden because it was made visible before the result arrived.
             TrainCanvas.Visibility = Visibility.Collapsed;

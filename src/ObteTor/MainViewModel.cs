@@ -38,19 +38,19 @@ namespace ObteTor
         /// <summary>
         /// 车次详情加载完成
         /// </summary>
-        public event RoutedEventHandler OnLoadComplated1;
+        public event RoutedEventHandler OnDetailLoadComplated;
         /// <summary>
         /// 超过访问次数
         /// </summary>
-        public event RoutedEventHandler OnLoadComplated2;
+        public event RoutedEventHandler OnQuotaExceeded;
         /// <summary>
         /// 车次详情未找到
         /// </summary>
-        public event RoutedEventHandler OnLoadComplated3;
+        public event RoutedEventHandler OnDetailNotFound;
         /// <summary>
         /// 班次无车
         /// </summary>
-        public event RoutedEventHandler OnLoadComplated4;
+        public event RoutedEventHandler OnNoTrain;
 
         /// <summary>
         /// 每次点击搜索列表
@@ -191,9 +191,9 @@ namespace ObteTor
                     if (aaa == "----")
                     {
                         Deployment.Current.Dispatcher.BeginInvoke(() => {
-                            if (OnLoadComplated4 != null)
+                            if (OnNoTrain != null)
                             {
-                                OnLoadComplated4(this, null);
+                                OnNoTrain(this, null);
                             }
                         });
                         break;
@@ -204,9 +204,9 @@ namespace ObteTor
                     if(bbb == "免费用户24小时内访问超过规定数量")
                     {
                         Deployment.Current.Dispatcher.BeginInvoke(() => {
-                            if (OnLoadComplated2 != null)
+                            if (OnQuotaExceeded != null)
                             {
-                                OnLoadComplated2(this, null);
+                                OnQuotaExceeded(this, null);
                             }
                         });
                         break;
@@ -237,7 +237,7 @@ namespace ObteTor
         }
         /// <summary>
         /// Adds one ItemsDetail row per TrainDetailInfo element. The not-found sentinel stops the
-        /// loop, but OnLoadComplated1 is still raised afterwards.
+        /// loop, but OnDetailLoadComplated is still raised afterwards.
         /// </summary>
         public void LoadDataDetail(XDocument loadedData)
         {
@@ -251,9 +251,9 @@ namespace ObteTor
                     if (Station == "数据没有被发现")
                     {
                         Deployment.Current.Dispatcher.BeginInvoke(() => {
-                            if (OnLoadComplated3 != null)
+                            if (OnDetailNotFound != null)
                             {
-                                OnLoadComplated3(this, null);
+                                OnDetailNotFound(this, null);
                             }
                         });
                         break;
@@ -291,9 +291,9 @@ namespace ObteTor
             // As in LoadData, this is set whether or not any row was added.
             this.IsDataLoaded = true;
             Deployment.Current.Dispatcher.BeginInvoke(() => {
-                if (OnLoadComplated1 != null)
+                if (OnDetailLoadComplated != null)
                 {
-                    OnLoadComplated1(this, null);
+                    OnDetailLoadComplated(this, null);
                 }
             });
 
