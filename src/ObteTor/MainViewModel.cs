@@ -185,10 +185,10 @@ namespace ObteTor
             {
                 foreach (XElement key in loadedData.Descendants("TimeTable"))
                 {
-                    string aaa = key.Element("TrainCode").Value;
+                    string code = key.Element("TrainCode").Value;
                     // "----" as the train code is the service's marker for no train between the
                     // stations.
-                    if (aaa == "----")
+                    if (code == "----")
                     {
                         Deployment.Current.Dispatcher.BeginInvoke(() => {
                             if (OnNoTrain != null)
@@ -199,9 +199,9 @@ namespace ObteTor
                         break;
                     }
 
-                    string bbb = key.Element("FirstStation").Value;
+                    string firstStation = key.Element("FirstStation").Value;
                     // The quota message arrives in FirstStation, in place of a station name.
-                    if(bbb == "免费用户24小时内访问超过规定数量")
+                    if(firstStation == "免费用户24小时内访问超过规定数量")
                     {
                         Deployment.Current.Dispatcher.BeginInvoke(() => {
                             if (OnQuotaExceeded != null)
@@ -221,7 +221,7 @@ namespace ObteTor
                     var kM = key.Element("KM").Value;
                     var useDate = key.Element("UseDate").Value;
 
-                    this.Items.Add(new ItemViewModel() { TrainCode = trainCode.ToString(), StartStation = startStation.ToString(), StartTime = startTime.ToString(), ArriveStation = arriveStation.ToString(), ArriveTime = arriveTime.ToString(), KM = kM.ToString(), UseDate = useDate.ToString() });
+                    this.Items.Add(new ItemViewModel() { TrainCode = trainCode, StartStation = startStation, StartTime = startTime, ArriveStation = arriveStation, ArriveTime = arriveTime, KM = kM, UseDate = useDate });
                 }
             }
             // This is set even for a null document, an empty reply or a sentinel row.
@@ -284,7 +284,7 @@ namespace ObteTor
                             var startTime = key.Element("StartTime").Value;
                             var arriveTime = key.Element("ArriveTime").Value;
                             var kM = key.Element("KM").Value;
-                            this.ItemsDetail.Add(new ItemDetailModel() {TrainCode = trainStation, TrainStation = Station.ToString() ,StartTime = startTime.ToString(), ArriveTime = arriveTime.ToString(), KM = kM.ToString() });
+                            this.ItemsDetail.Add(new ItemDetailModel() {TrainCode = trainStation, TrainStation = Station ,StartTime = startTime, ArriveTime = arriveTime, KM = kM });
                     }
                 }
             }
