@@ -41,8 +41,7 @@ namespace ObteTor
         /// <returns></returns>
         public Boolean judgeNetOrNo()
         {
-            Boolean flag = NetworkInterface.GetIsNetworkAvailable();
-            return flag;
+            return NetworkInterface.GetIsNetworkAvailable();
         }
 
         private void MainPage_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)
@@ -202,8 +201,7 @@ namespace ObteTor
                     // The two names are swapped only when both are filled in, so one empty field
                     // is never moved into the other box.
                     string textTemp = StartStation.Text;
-                    string textTemp2 = ArriveStation.Text;
-                    StartStation.Text = textTemp2;
+                    StartStation.Text = ArriveStation.Text;
                     ArriveStation.Text = textTemp;
                 }
                 else
