@@ -41,9 +41,9 @@ namespace RendaNo
         /// </summary>
         private void CommentUs_Click(object sender, RoutedEventArgs e)
         {
-            WebBrowserTask sharedMarketplace = new WebBrowserTask();
-            sharedMarketplace.URL = @"http://www.immmooo.example";
-            sharedMarketplace.Show();
+            WebBrowserTask webBrowserTask = new WebBrowserTask();
+            webBrowserTask.URL = @"http://www.immmooo.example";
+            webBrowserTask.Show();
 
         }
 
@@ -51,9 +51,9 @@ namespace RendaNo
         {
             try
             {
-                WebBrowserTask sharedConsort = new WebBrowserTask();
-                sharedConsort.URL = @"http://www.immmooo.example";
-                sharedConsort.Show();
+                WebBrowserTask webBrowserTask = new WebBrowserTask();
+                webBrowserTask.URL = @"http://www.immmooo.example";
+                webBrowserTask.Show();
             }
             catch
             {
@@ -86,9 +86,9 @@ namespace RendaNo
         {
             try
             {
-                WebBrowserTask sharedMarketplace = new WebBrowserTask();
-                sharedMarketplace.URL = @"http://www.immmooo.example";
-                sharedMarketplace.Show();
+                WebBrowserTask webBrowserTask = new WebBrowserTask();
+                webBrowserTask.URL = @"http://www.immmooo.example";
+                webBrowserTask.Show();
             }
             catch
             {
@@ -104,9 +104,9 @@ namespace RendaNo
         {
             try
             {
-                WebBrowserTask sharedConsort = new WebBrowserTask();
-                sharedConsort.URL = @"http://www.flickr.com/photos/immmooo/";
-                sharedConsort.Show();
+                WebBrowserTask webBrowserTask = new WebBrowserTask();
+                webBrowserTask.URL = @"http://www.flickr.com/photos/immmooo/";
+                webBrowserTask.Show();
             }
             catch
             {
@@ -118,9 +118,9 @@ namespace RendaNo
         {
             try
             {
-                WebBrowserTask sharedConsort = new WebBrowserTask();
-                sharedConsort.URL = @"http://feeds.feedburner.com/raltador";
-                sharedConsort.Show();
+                WebBrowserTask webBrowserTask = new WebBrowserTask();
+                webBrowserTask.URL = @"http://feeds.feedburner.com/raltador";
+                webBrowserTask.Show();
             }
             catch
             {
@@ -132,9 +132,9 @@ namespace RendaNo
         {
             try
             {
-                WebBrowserTask sharedConsort = new WebBrowserTask();
-                sharedConsort.URL = @"http://www.youtube.com/user/iRALTADOR";
-                sharedConsort.Show();
+                WebBrowserTask webBrowserTask = new WebBrowserTask();
+                webBrowserTask.URL = @"http://www.youtube.com/user/iRALTADOR";
+                webBrowserTask.Show();
             }
             catch
             {
@@ -146,9 +146,9 @@ namespace RendaNo
         {
             try
             {
-                WebBrowserTask sharedConsort = new WebBrowserTask();
-                sharedConsort.URL = @"http://www.facebook.com/pages/RALTADOR/27647920465";
-                sharedConsort.Show();
+                WebBrowserTask webBrowserTask = new WebBrowserTask();
+                webBrowserTask.URL = @"http://www.facebook.com/pages/RALTADOR/27647920465";
+                webBrowserTask.Show();
             }
             catch
             {
@@ -160,9 +160,9 @@ namespace RendaNo
         {
             try
             {
-                WebBrowserTask sharedConsort = new WebBrowserTask();
-                sharedConsort.URL = @"http://www.twitter.com/immmooo";
-                sharedConsort.Show();
+                WebBrowserTask webBrowserTask = new WebBrowserTask();
+                webBrowserTask.URL = @"http://www.twitter.com/immmooo";
+                webBrowserTask.Show();
             }
             catch
             {
